@@ -131,9 +131,6 @@ namespace TR3CFManager
 			InitializeComponent();
 			m_RWVersion = RWVersion;
 			m_RWSerise = RWSerise;
-			// Assigning DialogResult to the OK button closes the form as soon as it is clicked,
-			// before the check in bt_OK_Click can stop it.
-			bt_OK.DialogResult = DialogResult.OK;
 			bt_Cancel.DialogResult = DialogResult.Cancel;
 
 			//

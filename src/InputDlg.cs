@@ -39,13 +39,13 @@ namespace TR3CFManager
 				this.Controls.Add(this.txt_Values[i]);
 			}
 			this.bt_Cancel = new System.Windows.Forms.Button();
-			this.bt_Cancel.Location = new System.Drawing.Point(164, 244);
-			this.bt_Cancel.Size = new System.Drawing.Size(72, 20);
+			this.bt_Cancel.Location = new System.Drawing.Point(164, 240);
+			this.bt_Cancel.Size = new System.Drawing.Size(72, 24);
 			this.bt_Cancel.Text = "Cancel";
 			this.bt_Cancel.DialogResult = DialogResult.Cancel;
 			this.bt_OK = new System.Windows.Forms.Button();
-			this.bt_OK.Location = new System.Drawing.Point(86, 244);
-			this.bt_OK.Size = new System.Drawing.Size(72, 20);
+			this.bt_OK.Location = new System.Drawing.Point(86, 240);
+			this.bt_OK.Size = new System.Drawing.Size(72, 24);
 			this.bt_OK.Text = "OK";
 			this.bt_OK.DialogResult = DialogResult.OK;
 			this.Controls.Add(this.bt_Cancel);

@@ -142,12 +142,12 @@ namespace TR3CFManager
 			this.cmb_DispRespData = AddRow(5, "受信ﾃﾞｰﾀ表示", NewComboBox("SJIS表示", "HEX表示"));
 			this.cmb_ActivePage = AddRow(6, "起動時のﾀﾌﾞ", NewComboBox("受信ﾃﾞｰﾀ一覧", "送受信ﾛｸﾞ"));
 			this.bt_Cancel = new System.Windows.Forms.Button();
-			this.bt_Cancel.Location = new System.Drawing.Point(164, 244);
-			this.bt_Cancel.Size = new System.Drawing.Size(72, 20);
+			this.bt_Cancel.Location = new System.Drawing.Point(164, 240);
+			this.bt_Cancel.Size = new System.Drawing.Size(72, 24);
 			this.bt_Cancel.Text = "Cancel";
 			this.bt_OK = new System.Windows.Forms.Button();
-			this.bt_OK.Location = new System.Drawing.Point(86, 244);
-			this.bt_OK.Size = new System.Drawing.Size(72, 20);
+			this.bt_OK.Location = new System.Drawing.Point(86, 240);
+			this.bt_OK.Size = new System.Drawing.Size(72, 24);
 			this.bt_OK.Text = "OK";
 			this.bt_OK.Click += new System.EventHandler(this.bt_OK_Click);
 			this.Controls.Add(this.bt_Cancel);
