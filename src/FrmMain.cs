@@ -135,6 +135,12 @@ namespace TR3CFManager
             get { return m_AppInfo.BlockSize == TR3_BlockSize.BLOCK_SIZE_8BYTE ? 8 : 4; }
         }
 
+        /// <summary>フレームに載せるメモリブロックサイズ</summary>
+        private byte[] BlockSizeData
+        {
+            get { return new byte[] { (byte)m_AppInfo.BlockSize }; }
+        }
+
         #region 画面の開始と終了
         private void FrmMain_Load(object sender, EventArgs e)
         {
@@ -531,7 +537,7 @@ namespace TR3CFManager
         {
             byte[] b = ParseHex(block, 1);
             if (b == null) return;
-            RunRFTagCmd(() => { m_ReqAddr = b[0]; SendTagCommand(TR3_SendCommand.ReadSingleBlock, b, new byte[] { (byte)m_AppInfo.BlockSize }); });
+            RunRFTagCmd(() => { m_ReqAddr = b[0]; SendTagCommand(TR3_SendCommand.ReadSingleBlock, b, BlockSizeData); });
         }
 
         private void menuRFTagCmd_WriteSingleBlock_Click(object sender, EventArgs e)
@@ -546,7 +552,7 @@ namespace TR3CFManager
             byte[] data = b == null ? null : WriteData(text, BlockLength);
             if (data == null) return;
             Array.Resize(ref data, BlockLength);
-            RunRFTagCmd(() => SendTagCommand(TR3_SendCommand.WriteSingleBlock, b, new byte[] { (byte)m_AppInfo.BlockSize }, data));
+            RunRFTagCmd(() => SendTagCommand(TR3_SendCommand.WriteSingleBlock, b, BlockSizeData, data));
         }
 
         private void menuRFTagCmd_ReadMultiBlock_Click(object sender, EventArgs e)
@@ -560,7 +566,7 @@ namespace TR3CFManager
             byte[] b = ParseHex(block, 1);
             byte[] c = b == null ? null : ParseHex(count, 1);
             if (c == null) return;
-            RunRFTagCmd(() => { m_ReqAddr = b[0]; SendTagCommand(TR3_SendCommand.ReadMultipleBlocks, b, c, new byte[] { (byte)m_AppInfo.BlockSize }); });
+            RunRFTagCmd(() => { m_ReqAddr = b[0]; SendTagCommand(TR3_SendCommand.ReadMultipleBlocks, b, c, BlockSizeData); });
         }
 
         private void menuRFTagCmd_ResetToReady_Click(object sender, EventArgs e)
@@ -622,7 +628,7 @@ namespace TR3CFManager
             byte[] b = ParseHex(block, 1);
             byte[] data = b == null ? null : WriteData(text, BlockLength);
             if (data == null) return;
-            RunRFTagCmd(() => Send(TR3_SendCommand.SimpleWrite, Join(b, new byte[] { (byte)m_AppInfo.BlockSize }, data)));
+            RunRFTagCmd(() => Send(TR3_SendCommand.SimpleWrite, Join(b, BlockSizeData, data)));
         }
 
         private void menuRFTagCmd_RDLOOPCmd_Click(object sender, EventArgs e)
@@ -636,7 +642,7 @@ namespace TR3CFManager
             byte[] b = ParseHex(block, 1);
             byte[] c = b == null ? null : ParseHex(count, 1);
             if (c == null) return;
-            RunRFTagCmd(() => { m_RDLoopAddr = b[0]; Send(TR3_SendCommand.RDLOOPCmd, Join(b, c, new byte[] { (byte)m_AppInfo.BlockSize })); });
+            RunRFTagCmd(() => { m_RDLoopAddr = b[0]; Send(TR3_SendCommand.RDLOOPCmd, Join(b, c, BlockSizeData)); });
         }
 
         private void menuRFTagCmd_DirectInput_Click(object sender, EventArgs e)

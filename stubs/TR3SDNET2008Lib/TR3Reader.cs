@@ -193,6 +193,11 @@ namespace TR3SDNET2008Lib
 				Send(command, 0);
 				return;
 			}
+			if ((command == TR3_SendCommand.SetBaudRate || command == TR3_SendCommand.CtrlRFCarrier) && (data.Length != 1 || data[0] > 2))
+			{
+				Send(command, 3);
+				return;
+			}
 			switch (command)
 			{
 				case TR3_SendCommand.Information:
@@ -210,20 +215,10 @@ namespace TR3SDNET2008Lib
 					Send(command, 0);
 					return;
 				case TR3_SendCommand.SetBaudRate:
-					if (data.Length != 1 || data[0] > 2)
-					{
-						Send(command, 3);
-						return;
-					}
 					m_BaudRate = data[0];
 					Send(command, 0);
 					return;
 				case TR3_SendCommand.CtrlRFCarrier:
-					if (data.Length != 1 || data[0] > 2)
-					{
-						Send(command, 3);
-						return;
-					}
 					if (data[0] == 0)
 					{
 						m_Carrier = false;
