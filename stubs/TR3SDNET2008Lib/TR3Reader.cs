@@ -111,15 +111,7 @@ namespace TR3SDNET2008Lib
 		/// <summary>Tags in the field that are not quiet, in the file's order.</summary>
 		private List<Tag> ReadyTags()
 		{
-			List<Tag> ready = new List<Tag>();
-			foreach (Tag tag in TagsInField())
-			{
-				if (!tag.Quiet)
-				{
-					ready.Add(tag);
-				}
-			}
-			return ready;
+			return TagsInField().Where(tag => !tag.Quiet).ToList();
 		}
 
 		private List<Tag> TagsInField()
@@ -323,14 +315,7 @@ namespace TR3SDNET2008Lib
 			int at = 1;
 			if ((data[0] & 0x20) != 0)
 			{
-				string uid = BitConverter.ToString(data, 1, 8).Replace("-", "");
-				foreach (Tag tag in TagsInField())
-				{
-					if (BitConverter.ToString(tag.UID).Replace("-", "") == uid)
-					{
-						target = tag;
-					}
-				}
+				target = TagsInField().FirstOrDefault(tag => tag.UID.SequenceEqual(data.Skip(1).Take(8)));
 				at = 9;
 			}
 			else if (command == TR3_SendCommand.StayQuiet)
