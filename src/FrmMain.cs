@@ -729,8 +729,8 @@ namespace TR3CFManager
 
         private void menuExtenCmd_EEPROMConf_SimpleConf_Click(object sender, EventArgs e)
         {
-            string[] v = Ask("EEPROM簡易設定", SettingName[0], Hex(m_Settings[0], 0, m_Settings[0].Length, " "),
-                SettingName[1], Hex(m_Settings[1], 0, m_Settings[1].Length, " "), SettingName[2], Hex(m_Settings[2], 0, m_Settings[2].Length, " "));
+            string[] v = Ask("EEPROM簡易設定", SettingName[0], SettingHex(0),
+                SettingName[1], SettingHex(1), SettingName[2], SettingHex(2));
             if (v == null)
             {
                 PostLog(LogType.cmmt, "EEPROM簡易設定: " + SimpleConfState.Cancel);
@@ -784,7 +784,7 @@ namespace TR3CFManager
         /// </summary>
         private void AskWriteSetting(int index)
         {
-            string[] v = Ask(SettingName[index] + "の書込み", SettingName[index] + "(16進)", Hex(m_Settings[index], 0, m_Settings[index].Length, " "));
+            string[] v = Ask(SettingName[index] + "の書込み", SettingName[index] + "(16進)", SettingHex(index));
             if (v != null) WriteSetting(index, v[0]);
         }
 
@@ -803,6 +803,14 @@ namespace TR3CFManager
                 m_Auto = false;
                 ShowMode();
             }
+        }
+
+        /// <summary>
+        /// 最後に読み書きした通信設定を16進で表します。
+        /// </summary>
+        private string SettingHex(int index)
+        {
+            return Hex(m_Settings[index], 0, m_Settings[index].Length, " ");
         }
 
         /// <summary>
