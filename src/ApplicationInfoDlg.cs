@@ -141,12 +141,6 @@ namespace TR3CFManager
 			m_TR3Ctrl.TR3SendCmd += new TR3RWController.TR3SendCmdHandler(m_TR3Ctrl_TR3SendCmd);
 			m_TR3Ctrl.TR3Event += new TR3RWController.TR3EventHandler(m_TR3Ctrl_TR3Event);
 
-			// Subscribing a second time means every TR3SendCmd and TR3Event fires both handlers
-			// twice on this dialog.
-			m_TR3Ctrl = ctrl;
-			m_TR3Ctrl.TR3SendCmd += new TR3RWController.TR3SendCmdHandler(m_TR3Ctrl_TR3SendCmd);
-			m_TR3Ctrl.TR3Event += new TR3RWController.TR3EventHandler(m_TR3Ctrl_TR3Event);
-
 			InitializeControl(type);
 		}
 
@@ -236,6 +230,8 @@ namespace TR3CFManager
 
 		private void ApplicationInfoDlg_Closed(object sender, System.EventArgs e)
 		{
+			m_TR3Ctrl.TR3SendCmd -= new TR3RWController.TR3SendCmdHandler(m_TR3Ctrl_TR3SendCmd);
+			m_TR3Ctrl.TR3Event -= new TR3RWController.TR3EventHandler(m_TR3Ctrl_TR3Event);
 		}
 	
 		#region Win Dialog button action
