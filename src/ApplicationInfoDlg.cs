@@ -63,9 +63,7 @@ namespace TR3CFManager
 		{
 			get
 			{
-				// Disable maps to 0 and anything else to 1; this relies on APL_ActiveLog having
-				// Disable = 0 and Enable = 1.
-				return (APL_ActiveLog)(rb_ActiveLogDisable.Checked ? 0 : 1);
+				return rb_ActiveLogDisable.Checked ? APL_ActiveLog.Disable : APL_ActiveLog.Enable;
 			}
 			set
 			{
@@ -104,8 +102,7 @@ namespace TR3CFManager
 		{
 			get
 			{
-				// The cast assumes APL_Inventory2RespSeq has Count_UID = 0 and UID_Count = 1.
-				return (APL_Inventory2RespSeq)(rb_Inventory2RespSeqCountUID.Checked ? 0 : 1);
+				return rb_Inventory2RespSeqCountUID.Checked ? APL_Inventory2RespSeq.Count_UID : APL_Inventory2RespSeq.UID_Count;
 			}
 			set
 			{
@@ -116,7 +113,7 @@ namespace TR3CFManager
 
 		private ApplicationInfo p_ctrlDATA = new ApplicationInfo();
 
-		private byte m_localDSFID = (Byte)0x00;
+		private byte m_localDSFID = 0x00;
 		private RFTagChipType m_localTagChipType = RFTagChipType.TagIT;
 		private int m_RWVersion = 0;
 		private TR3_RWSerise m_RWSerise = TR3_RWSerise.TR3M;
