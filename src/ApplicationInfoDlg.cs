@@ -157,22 +157,20 @@ namespace TR3CFManager
 		/// <param name="e">イベント引数</param>
 		private void m_TR3Ctrl_TR3Event(object sender, TR3EventArgs e)
 		{
-			Int32 _tmpnum = 0;
-			String _tmpStr = "";
+			Int32 _version = 0;
 			switch (e.SendCommand)
 			{
 				case TR3_SendCommand.Information:
 					// Version digits come from bytes 5, 6 and 7 of the reply, each read as one
 					// character; for example "1","3","5" gives 1*100 + 3*10 + 5 = 135. A non-digit
 					// byte makes Convert.ToInt32 throw.
-					_tmpnum = Convert.ToInt32(functionGroup.ByteArrayToSJISString(e.InputData, 5, 1)) * 100;
-					_tmpnum += Convert.ToInt32(functionGroup.ByteArrayToSJISString(e.InputData, 6, 1)) * 10;
-					_tmpnum += Convert.ToInt32(functionGroup.ByteArrayToSJISString(e.InputData, 7, 1));
-					m_RWVersion = _tmpnum;
-					_tmpStr = functionGroup.ByteArrayToSJISString(e.InputData, 9, 3);
+					_version = Convert.ToInt32(functionGroup.ByteArrayToSJISString(e.InputData, 5, 1)) * 100;
+					_version += Convert.ToInt32(functionGroup.ByteArrayToSJISString(e.InputData, 6, 1)) * 10;
+					_version += Convert.ToInt32(functionGroup.ByteArrayToSJISString(e.InputData, 7, 1));
+					m_RWVersion = _version;
 					// Only the exact three characters "TRF" at byte 9 select TRF7960; any other
 					// text falls back to TR3M.
-					if (_tmpStr == "TRF")
+					if (functionGroup.ByteArrayToSJISString(e.InputData, 9, 3) == "TRF")
 					{
 						m_RWSerise = TR3_RWSerise.TRF7960;
 					}
