@@ -26,8 +26,7 @@ namespace TR3CFManager.Properties
             {
                 if (_resMgr == null)
                 {
-                    ResourceManager manager = new ResourceManager("TR3CFManager.Properties.Resources", typeof(Resources).Assembly);
-                    _resMgr = manager;
+                    _resMgr = new ResourceManager("TR3CFManager.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return _resMgr;
             }
