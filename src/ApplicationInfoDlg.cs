@@ -69,8 +69,8 @@ namespace TR3CFManager
 			{
 				// If the value is neither Disable nor Enable, both buttons end up unchecked, and
 				// the getter then reports Enable.
-				rb_ActiveLogDisable.Checked = (value == APL_ActiveLog.Disable ? true : false);
-				rb_ActiveLogEnable.Checked = (value == APL_ActiveLog.Enable ? true : false);
+				rb_ActiveLogDisable.Checked = (value == APL_ActiveLog.Disable);
+				rb_ActiveLogEnable.Checked = (value == APL_ActiveLog.Enable);
 			}
 		}
 		private string LogFolder
@@ -94,8 +94,8 @@ namespace TR3CFManager
 			}
 			set
 			{
-				rb_BlockSize4.Checked = (value == TR3_BlockSize.BLOCK_SIZE_4BYTE ? true : false);
-				rb_BlockSize8.Checked = (value == TR3_BlockSize.BLOCK_SIZE_8BYTE ? true : false);
+				rb_BlockSize4.Checked = (value == TR3_BlockSize.BLOCK_SIZE_4BYTE);
+				rb_BlockSize8.Checked = (value == TR3_BlockSize.BLOCK_SIZE_8BYTE);
 			}
 		}
 		private APL_Inventory2RespSeq Inventory2RespSeq
@@ -106,8 +106,8 @@ namespace TR3CFManager
 			}
 			set
 			{
-				rb_Inventory2RespSeqCountUID.Checked = (value == APL_Inventory2RespSeq.Count_UID ? true : false);
-				rb_Inventory2RespSeqUIDCount.Checked = (value == APL_Inventory2RespSeq.UID_Count ? true : false);
+				rb_Inventory2RespSeqCountUID.Checked = (value == APL_Inventory2RespSeq.Count_UID);
+				rb_Inventory2RespSeqUIDCount.Checked = (value == APL_Inventory2RespSeq.UID_Count);
 			}
 		}
 
